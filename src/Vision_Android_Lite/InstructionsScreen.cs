@@ -6,6 +6,7 @@ namespace Vision_Android_Lite
     using Microsoft.Xna.Framework.Input;
     using System;
     using System.Collections.Generic;
+    using Vision_Android;
     
     /// <summary>
     /// The InstructionsScreen class.

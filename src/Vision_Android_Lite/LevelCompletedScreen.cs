@@ -3,7 +3,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
@@ -12,6 +11,7 @@ using Microsoft.Xna.Framework.Media;
 using Android.App;
 using Android.Content;
 using Android.Net;
+using Vision_Android;
 
 namespace Vision_Android_Lite
 {

@@ -1,4 +1,5 @@
 using Microsoft.Xna.Framework;
+using Vision_Android;
 
 namespace Vision_Android_Lite
 {

@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using Vision_Android_Lite;
+using Vision_Android;
 
 namespace Vision_Android_Lite
 {

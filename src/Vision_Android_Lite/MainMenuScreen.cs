@@ -7,6 +7,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Android.App;
 using Android.Content;
 using Android.Net;
+using Vision_Android;
 
 namespace Vision_Android_Lite
 {

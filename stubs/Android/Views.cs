@@ -1,0 +1,7 @@
+// Stand-in for the phone's view that shows the game.
+namespace Android.Views
+{
+    class View
+    {
+    }
+}
