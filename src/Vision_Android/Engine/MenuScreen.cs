@@ -84,8 +84,8 @@ namespace Vision_Android
         {
             Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
             Vector2 size = MenuItem.Size;
-            float spacing = 65 * DisplayUtils.VerticalResolutionDifferential;
-            float top = viewport.Height - 45 * DisplayUtils.VerticalResolutionDifferential - (mMenuItems.Count - index) * spacing;
+            float spacing = 64 * DisplayUtils.VerticalResolutionDifferential;
+            float top = viewport.Height - 30 * DisplayUtils.VerticalResolutionDifferential - (mMenuItems.Count - index) * spacing;
 
             return new Rectangle((int)((viewport.Width - size.X) / 2), (int)top, (int)size.X, (int)size.Y);
         }
