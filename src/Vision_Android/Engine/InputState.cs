@@ -18,6 +18,9 @@ namespace Vision_Android
         public GamePadState[] LastGamePadStates = new GamePadState[MaxInputs];
         public TouchCollection TouchState;
 
+        private MouseState mCurrentMouseState;
+        private MouseState mLastMouseState;
+
         public void Update()
         {
             for (int i = 0; i < MaxInputs; i++)
@@ -29,7 +32,34 @@ namespace Vision_Android
                 CurrentGamePadStates[i] = GamePad.GetState((PlayerIndex)i);
             }
 
+            mLastMouseState = mCurrentMouseState;
+            mCurrentMouseState = Mouse.GetState();
+
             TouchState = TouchPanel.GetState();
+
+            if (TouchPanel.EnableMouseTouchPoint && TouchState.Count == 0)
+            {
+                TouchState = GetMouseTouchState();
+            }
+        }
+
+        /// <summary>
+        /// The left mouse button as a finger: pressed, moved while held, released for one frame.
+        /// </summary>
+        private TouchCollection GetMouseTouchState()
+        {
+            bool isDown = mCurrentMouseState.LeftButton == ButtonState.Pressed;
+            bool wasDown = mLastMouseState.LeftButton == ButtonState.Pressed;
+            Vector2 position = new Vector2(mCurrentMouseState.X, mCurrentMouseState.Y);
+
+            if (!isDown && !wasDown)
+            {
+                return new TouchCollection();
+            }
+
+            TouchLocationState state = !wasDown ? TouchLocationState.Pressed : isDown ? TouchLocationState.Moved : TouchLocationState.Released;
+
+            return new TouchCollection(new[] { new TouchLocation(1, state, position) });
         }
 
         /// <summary>
