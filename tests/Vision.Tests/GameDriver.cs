@@ -143,6 +143,7 @@ namespace Vision.Tests
 
                 UpdateMethod.Invoke(Game, new object[] { gameTime });
                 DrawMethod.Invoke(Game, new object[] { gameTime });
+                Game.GraphicsDevice.Present();
             }
         }
 
