@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Media;
@@ -201,6 +203,22 @@ namespace Vision.Tests
 
                 Assert.Equal(before.Attempts + 1, DataManager.LoadData(1).Attempts);
                 Assert.False(Game.IsOnGameplayScreen);
+            });
+        }
+
+        [Fact]
+        public void LosingTheFocusDuringPlayPausesTheLevel()
+        {
+            WithGame(driver =>
+            {
+                Level level = StartLevel(driver, 3);
+                typeof(Microsoft.Xna.Framework.Game).GetMethod("OnDeactivated", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(driver.Game, new object[] { driver.Game, EventArgs.Empty });
+
+                Assert.True(Game.IsPaused);
+                Assert.Equal(MediaState.Paused, MediaPlayer.State);
+                driver.WaitFor<PauseScreen>();
+                Assert.True(level.Player.IsAlive);
             });
         }
 
