@@ -86,6 +86,25 @@ namespace Vision.Tests
         }
 
         [Fact]
+        public void LevelTwoTurnsFromItsShaftIntoACorridor()
+        {
+            WithGame(driver =>
+            {
+                Level level = StartLevel(driver, 2);
+                Assert.Equal(ScrollDirection.Down, level.ScrollDirection);
+
+                driver.Play(level, () => level.ScrollDirection != ScrollDirection.Down, 600);
+
+                Assert.Equal(ScrollDirection.Right, level.ScrollDirection);
+                Assert.Equal(ContactSurface.Bottom, level.Player.ContactSurface);
+                Assert.True(level.Player.IsAlive);
+                float cameraX = level.Camera.Position.X;
+                driver.Seconds(0.5);
+                Assert.True(level.Camera.Position.X > cameraX);
+            });
+        }
+
+        [Fact]
         public void TheExitSavesTheAttemptsOfAPausedRunOnceAndOpensTheCompletedScreen()
         {
             WithGame(driver =>
