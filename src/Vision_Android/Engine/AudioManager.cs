@@ -29,7 +29,7 @@ namespace Vision_Android
 
             if (!mSongs.TryGetValue(name, out song))
             {
-                song = Song.FromUri(name, new Uri(GetPath("Songs", name + ".ogg"), UriKind.Relative));
+                song = Song.FromUri(name, new Uri(GetPath("Songs", name + ".ogg")));
                 mSongs[name] = song;
             }
 
