@@ -23,12 +23,15 @@ namespace Vision_Android
 
         public void Update()
         {
+            // The desktop has one keyboard, so every player reads the same state.
+            KeyboardState keyboardState = Keyboard.GetState();
+
             for (int i = 0; i < MaxInputs; i++)
             {
                 LastKeyboardStates[i] = CurrentKeyboardStates[i];
                 LastGamePadStates[i] = CurrentGamePadStates[i];
 
-                CurrentKeyboardStates[i] = Keyboard.GetState();
+                CurrentKeyboardStates[i] = keyboardState;
                 CurrentGamePadStates[i] = GamePad.GetState((PlayerIndex)i);
             }
 
