@@ -14,7 +14,8 @@ namespace Vision_Android
         {
             get
             {
-                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData,
+                    Environment.SpecialFolderOption.Create),
                     "Vision_Android", "statistics.txt");
             }
         }

@@ -32,7 +32,7 @@ namespace Vision.Tests
         static GameDriver()
         {
             // Statistics go to a folder of the test run's own.
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("vision-tests").FullName);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Directory.CreateTempSubdirectory("vision-tests").FullName, "share"));
 
             new Thread(() =>
             {
