@@ -2,6 +2,7 @@ extern alias Lite;
 
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Lite::Android.App;
@@ -185,32 +186,43 @@ namespace Vision.Tests
                 StringWriter console = new StringWriter();
                 TextWriter standardOutput = Console.Out;
                 PropertyInfo instance = typeof(Microsoft.Xna.Framework.Game).GetProperty("Instance", BindingFlags.NonPublic | BindingFlags.Static);
-                object newGame = null;
 
                 // The new game runs in a window of its own until it ends; a user closes it.
-                Thread user = new Thread(() =>
+                void BuyAndClose()
                 {
-                    while (Game.Activity.ContentView == null || instance.GetValue(null) == driver.Game)
+                    object shown = instance.GetValue(null);
+                    object newGame = null;
+                    Thread user = new Thread(() =>
                     {
-                        Thread.Sleep(100);
-                    }
+                        while (Game.Activity.ContentView == null || instance.GetValue(null) == shown)
+                        {
+                            Thread.Sleep(100);
+                        }
 
-                    Thread.Sleep(2000);
-                    newGame = instance.GetValue(null);
-                    ((Microsoft.Xna.Framework.Game)newGame).Exit();
-                });
+                        Thread.Sleep(2000);
+                        newGame = instance.GetValue(null);
+                        ((Microsoft.Xna.Framework.Game)newGame).Exit();
+                    });
+
+                    user.Start();
+                    driver.Tap("BUY GAME");
+                    user.Join();
+
+                    Assert.IsType<Game>(newGame);
+                    Assert.NotSame(shown, newGame);
+                }
 
                 Console.SetOut(console);
-                user.Start();
-                driver.Tap("BUY GAME");
-                user.Join();
-                Console.SetOut(standardOutput);
-
-                Assert.Equal("Opened http://play.google.com/store/apps/details?id=com.melsarelsoftware.visionthegame\n", console.ToString().Replace("\r", ""));
-                Assert.IsType<Game>(newGame);
-                Assert.NotSame(driver.Game, newGame);
+                BuyAndClose();
                 Assert.Equal("menu", MediaPlayer.Queue.ActiveSong.Name);
 
+                // Buying again lets go of the first new game: collecting it ends no game that runs.
+                BuyAndClose();
+                Console.SetOut(standardOutput);
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+
+                Assert.Equal(String.Concat(Enumerable.Repeat("Opened http://play.google.com/store/apps/details?id=com.melsarelsoftware.visionthegame\n", 2)), console.ToString().Replace("\r", ""));
                 driver.Step(10);
             });
         }
