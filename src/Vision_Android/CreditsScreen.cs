@@ -271,10 +271,9 @@ namespace Vision_Android
                         {
                             Vector2 size = mCreditsFont.MeasureString(line) * scale;
                             position.X -= size.X / 2f;
-                            // Fade values drop by 4 on every drawn frame and are never clamped, so
-                            // after about 64 frames the value goes negative; the byte cast then
-                            // wraps it back to a bright colour.
-                            mCreditFadeValues[i] -= 4;
+                            // Fade values drop by 4 on every drawn frame and stop at 0, so a line
+                            // that stays in the band stays faded out.
+                            mCreditFadeValues[i] = Math.Max(0, mCreditFadeValues[i] - 4);
                             spriteBatch.DrawString(mCreditsFont, line, position, new Color((byte)mCreditFadeValues[i], (byte)mCreditFadeValues[i], 
                                 (byte)mCreditFadeValues[i]), 0f, origin, scale, SpriteEffects.None, 1f);
                         }

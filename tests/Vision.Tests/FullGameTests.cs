@@ -306,6 +306,8 @@ namespace Vision.Tests
                 driver.Seconds(10);
                 Assert.Equal(false, GameDriver.Field(credits, "mMoveCredits"));
                 Assert.Equal(true, GameDriver.Field(credits, "mIsLogoFaded"));
+                // The lines that stop in the fade band stay faded out.
+                Assert.All((int[])GameDriver.Field(credits, "mCreditFadeValues"), fade => Assert.InRange(fade, 0, 255));
                 driver.WaitFor<MainMenuScreen>(60 * 30);
 
                 driver.Tap("CREDITS");
