@@ -175,6 +175,9 @@ namespace Vision_Android
             //
             mSpriteBatch.Begin();
 
+            // The page image is drawn first, so the arrows and the title are painted over it.
+            mSpriteBatch.Draw(mImageTextures[mInstructionsImageNumber], backgroundFrame, Color.White);
+
             // Buttons
             if (mNextButtonIsActive == false)
             {
@@ -221,9 +224,6 @@ namespace Vision_Android
                 titleScale = titleScale * mViewport.Width / (titleLength);
             }
 
-            // Drawn after the buttons in the same batch, so with default sorting the page image is
-            // painted over the arrows wherever they overlap.
-            mSpriteBatch.Draw(mImageTextures[mInstructionsImageNumber], backgroundFrame, Color.White);
             mSpriteBatch.DrawString(mTitleFont, mTitleString, mTitlePosition, Color.White, 0.0f, mTitleOrigin, titleScale, SpriteEffects.None, 0.0f);
 
             mSpriteBatch.End();

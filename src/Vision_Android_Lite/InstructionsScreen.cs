@@ -196,6 +196,9 @@ namespace Vision_Android_Lite
 
             mSpriteBatch.Begin();
 
+            // Drawn first, so the buttons and the title stay on top of the instructions image.
+            mSpriteBatch.Draw(mImageTextures[mInstructionsImageNumber], instructionsSpaceBounds, Color.White);
+
             if (!mNextButtonIsActive)
             {
                 if (mDisplayNextButton)
@@ -243,8 +246,6 @@ namespace Vision_Android_Lite
                 titleScale *= mViewport.Width / ((mTitleFont.MeasureString(mTitleString).X + 120f) * titleScale);
             }
 
-            // Drawn before the title so the text stays on top of the instructions image.
-            mSpriteBatch.Draw(mImageTextures[mInstructionsImageNumber], instructionsSpaceBounds, Color.White);
             mSpriteBatch.DrawString(mTitleFont, mTitleString, mTitlePosition, Color.White, 0f, mTitleOrigin, titleScale, SpriteEffects.None, 0);
             mSpriteBatch.End();
         }

@@ -275,6 +275,9 @@ namespace Vision.Tests
                 Vector2 next = new Vector2(448, 453);
                 Vector2 previous = new Vector2(32, 453);
 
+                // The next arrow is drawn over the page, in the colour of its image.
+                Assert.Equal(new Color(40, 150, 60), driver.PixelAt(448, 453));
+
                 for (int page = 1; page <= 5; page++)
                 {
                     driver.Touch(TouchLocationState.Pressed, next);

@@ -147,6 +147,18 @@ namespace Vision.Tests
             }
         }
 
+        /// <summary>
+        /// The colour of one pixel of a frame that is drawn and not yet presented.
+        /// </summary>
+        public Color PixelAt(int x, int y)
+        {
+            Color[] pixel = new Color[1];
+            MakeContextCurrent();
+            DrawMethod.Invoke(Game, new object[] { new GameTime(mTotalTime, TimeSpan.Zero) });
+            Game.GraphicsDevice.GetBackBufferData(new Rectangle(x, y, 1, 1), pixel, 0, 1);
+            return pixel[0];
+        }
+
         public void StepUntil(Func<bool> condition, int maxFrames)
         {
             for (int i = 0; i < maxFrames && !condition(); i++)

@@ -8,6 +8,7 @@ using System.Threading;
 using Lite::Android.App;
 using Lite::Vision_Android;
 using Lite::Vision_Android_Lite;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Media;
 using Xunit;
 using Game = Lite::Vision_Android_Lite.Game;
@@ -167,6 +168,7 @@ namespace Vision.Tests
                 driver.Tap("INSTRUCTIONS");
                 driver.WaitFor<InstructionsScreen>();
                 Assert.False(AdManager.IsAdViewShown);
+                Assert.Equal(new Color(40, 150, 60), driver.PixelAt(448, 453));
 
                 driver.Back();
                 driver.WaitFor<SettingsScreen>();
