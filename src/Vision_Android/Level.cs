@@ -700,13 +700,13 @@ namespace Vision_Android
 					if (mTextPosition.Y <= DisplayUtils.DisplayHeight)
 					{
 						string attemps;
-						if (Attempts > 999)
-						{
-							attemps = "ATTEMPT: " + (Attempts - 999);
-						}
-						else if (Attempts > 9999)
+						if (Attempts > 9999)
 						{
 							attemps = "ATTEMPT: " + (Attempts - 9999);
+						}
+						else if (Attempts > 999)
+						{
+							attemps = "ATTEMPT: " + (Attempts - 999);
 						}
 						else
 						{
@@ -727,13 +727,13 @@ namespace Vision_Android
 					if (mTextPosition.Y >= 0)
 					{
 						string attemps;
-						if (Attempts > 999)
-						{
-							attemps = "ATTEMPT: " + (Attempts - 999);
-						}
-						else if (Attempts > 9999)
+						if (Attempts > 9999)
 						{
 							attemps = "ATTEMPT: " + (Attempts - 9999);
+						}
+						else if (Attempts > 999)
+						{
+							attemps = "ATTEMPT: " + (Attempts - 999);
 						}
 						else
 						{

@@ -591,13 +591,13 @@ namespace Vision_Android_Lite
                     if (mTextPosition.Y <= DisplayUtils.DisplayHeight)
                     {
                         String levelTrack;
-                        if (Attempts > 999)
-                        {
-                            levelTrack = "ATTEMPT: " + (Attempts - 999);
-                        }
-                        else if (Attempts > 9999)
+                        if (Attempts > 9999)
                         {
                             levelTrack = "ATTEMPT: " + (Attempts - 9999);
+                        }
+                        else if (Attempts > 999)
+                        {
+                            levelTrack = "ATTEMPT: " + (Attempts - 999);
                         }
                         else
                         {
@@ -619,13 +619,13 @@ namespace Vision_Android_Lite
                     if (mTextPosition.Y >= 0)
                     {
                         String levelTrack;
-                        if (Attempts > 999)
-                        {
-                            levelTrack = "ATTEMPT: " + (Attempts - 999);
-                        }
-                        else if (Attempts > 9999)
+                        if (Attempts > 9999)
                         {
                             levelTrack = "ATTEMPT: " + (Attempts - 9999);
+                        }
+                        else if (Attempts > 999)
+                        {
+                            levelTrack = "ATTEMPT: " + (Attempts - 999);
                         }
                         else
                         {
