@@ -166,7 +166,8 @@ namespace Vision_Android_Lite
             TimeSpan menuTimerLimit = TimeSpan.Parse("0.00:01:20.00");
             if (mScreenTimer >= menuTimerLimit)
             {
-                // Transition to main menu.
+                // Transition to main menu, with the banner hidden as on the other ways there.
+                AdManager.CloseAdView();
                 LoadingScreen.Load(ScreenManager, true, null, new BackgroundScreen(), new MainMenuScreen());
             }
         }
