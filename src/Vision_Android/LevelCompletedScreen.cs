@@ -133,6 +133,7 @@ namespace Vision_Android
         public override void UnloadContent()
         {
             mContentManager.Unload();
+            mSpriteBatch.Dispose();
         }
 
         public override void Draw(GameTime gameTime)

@@ -58,6 +58,7 @@ namespace Vision_Android
         public override void UnloadContent()
         {
             mContent.Unload();
+            mSpriteBatch.Dispose();
         }
 
         public override void Draw(GameTime gameTime)

@@ -87,6 +87,7 @@ namespace Vision_Android_Lite
         public override void UnloadContent()
         {
             mContent.Unload();
+            mSpriteBatch.Dispose();
         }
 
         /// <summary>
