@@ -4,15 +4,6 @@ using System;
 
 namespace Vision_Android_Lite
 {
-    /// <summary>
-    /// The positions that Level passes; TOP is 0 and BOTTOM 1, as in AdManager.AdPositions.
-    /// </summary>
-    enum AdPosition
-    {
-        TOP,
-        BOTTOM,
-    }
-
     static class AdManager
     {
         public enum AdPositions
@@ -43,11 +34,6 @@ namespace Vision_Android_Lite
         {
             AdViewPosition = (AdPositions)position;
             Console.WriteLine("Ad banner moved to the {0}", AdViewPosition);
-        }
-
-        public static void ChangeAdViewPosition(AdPosition position)
-        {
-            ChangeAdViewPosition((int)position);
         }
 
         public static void DisplayInterstitialAd()

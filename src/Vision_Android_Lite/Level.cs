@@ -986,11 +986,11 @@ namespace Vision_Android_Lite
 
                 if (Index == 1 || Index == 2)
                 {
-                    AdManager.ChangeAdViewPosition(AdPosition.BOTTOM);
+                    AdManager.ChangeAdViewPosition((int)AdManager.AdPositions.Bottom);
                 }
                 else if (Index == 3)
                 {
-                    AdManager.ChangeAdViewPosition(AdPosition.TOP);
+                    AdManager.ChangeAdViewPosition((int)AdManager.AdPositions.Top);
                 }
 
                 mLevelTimer = TimeSpan.Zero;

@@ -173,10 +173,10 @@ namespace Vision_Android_Lite
         {
             // Render the ad view for the level select screen.
             ScreenManager.AddScreen(new LevelSelectScreen(), e.PlayerIndex);
-            // The banner is shown after the level select screen is added and moved with
-            // ChangeAdViewPosition(1); settings shows it without moving it.
+            // The banner is shown after the level select screen is added and moved to the
+            // bottom; settings shows it without moving it.
             AdManager.DisplayAdView();
-            AdManager.ChangeAdViewPosition(1);
+            AdManager.ChangeAdViewPosition((int)AdManager.AdPositions.Bottom);
         }
         
         /// <summary>
