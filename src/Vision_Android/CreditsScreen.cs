@@ -163,8 +163,7 @@ namespace Vision_Android
                 mCreditFadeValues = new int[credits.Count];
                 for (int i = 0; i < credits.Count; i++)
                 {
-                    int cameraHeight = mViewport.Height;
-                    float offset = (float)(i * mCreditsPadding);
+                    float offset = i * mCreditsPadding;
                     // Every line starts below the screen bottom and is spaced by mCreditsPadding,
                     // so line i enters after i * padding / speed frames.
                     mPositions[i] = new Vector2(mViewport.Width / 2, mCreditsStart + offset);
@@ -205,8 +204,6 @@ namespace Vision_Android
             SpriteBatch spriteBatch = mSpriteBatch;
             Viewport viewport = mViewport;
 
-            var fullscreen = new Rectangle(0, 0, viewport.Width, viewport.Height);
-
             Vector2 screenSize = new Vector2(viewport.Width, viewport.Height);
             Vector2 textureSize = new Vector2(mLogoTexture.Width * scale, mLogoTexture.Height * scale);
             Vector2 textureOffset = (screenSize - textureSize) / 2f;
@@ -245,9 +242,6 @@ namespace Vision_Android
                     }
                     else if(line.Equals("VISION"))
                     {
-                        // This X shift is never used; the game logo is placed from
-                        // gameLogoPosition instead.
-                        position.X = position.X - mGameLogoTexture.Width / 2;
                         // The hold line sits halfway between the bottom of the level area and the
                         // bottom of the screen. Example: height 800 and mCreditsEnd 600 give a
                         // hold line at 700.
@@ -361,11 +355,6 @@ namespace Vision_Android
             {
                 throw new ArgumentNullException("input");
             }
-            // ControllingPlayer is cast directly, so it must have a value when input arrives.
-            int player = (int)ControllingPlayer;
-            GamePadState gamePadState = input.CurrentGamePadStates[player];
-            KeyboardState keyboardState = input.CurrentKeyboardStates[player];
-            
             PlayerIndex launcher;
 
             if (input.IsNewButtonPress(Buttons.Back, ControllingPlayer, out launcher) ||

@@ -477,14 +477,6 @@ namespace Vision_Android
 				}
 			}
 
-			// ControllingPlayer must have a value here, because reading Value on an empty nullable
-			// throws.
-			int playerIndex = (int)ControllingPlayer.Value;
-			
-			GamePadState gamePadState = input.CurrentGamePadStates [playerIndex];
-
-			KeyboardState keyboardState = input.CurrentKeyboardStates [playerIndex];
-
 			PlayerIndex controllingPlayer;
 
 			if (input.IsNewButtonPress (Buttons.Back, ControllingPlayer, out controllingPlayer) ||

@@ -168,8 +168,6 @@ namespace Vision_Android
                                                 Convert.ToInt32(800 * DisplayUtils.HorizontalResolutionDifferential));
             }
 
-            Vector2 viewportSize = new Vector2((float)this.mViewport.Width, (float)this.mViewport.Height);
-
 
             // Draw components
             //
@@ -243,12 +241,6 @@ namespace Vision_Android
         
         public override void HandleInput(InputState input)
         {
-            // Look up inputs for the active player profile.
-            int playerIndex = (int)ControllingPlayer.Value;
-
-            KeyboardState keyboardState = input.CurrentKeyboardStates[playerIndex];
-            GamePadState gamePadState = input.CurrentGamePadStates[playerIndex];
-
             PlayerIndex player;
 
             // A tap acts only once per touch: mIsTouched blocks repeats until every finger lifts,

@@ -221,8 +221,8 @@ namespace Vision_Android
 			SetTileDimensions();
 			// Number of whole tiles that fit on screen, rounded up so a partial tile at the edge
 			// is still drawn; a 1000 px wide viewport with 96 px tiles gives 11.
-			mViewportTiles = new Vector2((float)Math.Ceiling((double)mViewport.Width / (double)Tile.Width),
-				(float)Math.Ceiling((double)mViewport.Height / (double)Tile.Height));
+			mViewportTiles = new Vector2((float)Math.Ceiling((double)mViewport.Width / Tile.Width),
+				(float)Math.Ceiling((double)mViewport.Height / Tile.Height));
 
 			mLevelData = new LevelData(levelIndex);
 			// The first play counts as an attempt, so the counter starts at 1 for a fresh
@@ -656,11 +656,11 @@ namespace Vision_Android
 			if (mStartingScrollDirection == ScrollDirection.Left ||
 				mStartingScrollDirection == ScrollDirection.Right)
 			{
-				mScrollSpeed = (float)(baseScrollSpeed * DisplayUtils.HorizontalResolutionDifferential);
+				mScrollSpeed = baseScrollSpeed * DisplayUtils.HorizontalResolutionDifferential;
 			}
 			else
 			{
-				mScrollSpeed = (float)(baseScrollSpeed * DisplayUtils.HorizontalResolutionDifferential);
+				mScrollSpeed = baseScrollSpeed * DisplayUtils.HorizontalResolutionDifferential;
 			}
 			mBackgroundSpeed = Convert.ToInt32(DisplayUtils.HorizontalResolutionDifferential);
 			mDefaultScrollSpeed = mScrollSpeed;
@@ -984,8 +984,8 @@ namespace Vision_Android
                 if (orb.Collected == false)
                 {
 				    Rectangle playerBounds = Player.GetPlayerBounds();
-                    playerBounds.Width -= (int)Tile.Width / 10;
-                    playerBounds.Height -= (int)Tile.Height / 10;
+                    playerBounds.Width -= Tile.Width / 10;
+                    playerBounds.Height -= Tile.Height / 10;
 
                     if (orb.BoundingRectangle.Intersects(playerBounds))
                     {

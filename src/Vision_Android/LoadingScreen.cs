@@ -89,24 +89,22 @@ namespace Vision_Android
 
                 SpriteFont font = this.ScreenManager.Font;
                 Viewport viewport = this.ScreenManager.GraphicsDevice.Viewport;
-                Vector2 viewportSize = new Vector2((float)viewport.Width, (float)viewport.Height);
+                Vector2 viewportSize = new Vector2(viewport.Width, viewport.Height);
                 Vector2 textSize = font.MeasureString("LOADING") * scale;
                 // Centres the scaled text in the viewport; the vertical origin in the draw call
                 // then shifts it by half a line height.
                 Vector2 textPosition = (viewportSize - textSize) / 2;
 
                 Color defaultColor = new Color(102, 232, 255);
-                Color color = defaultColor * (float)TransitionAlpha;
+                Color color = defaultColor * TransitionAlpha;
 
                 Rectangle backgroundFrame = new Rectangle(0, 0, viewport.Width, viewport.Height);
                 Vector2 textureSize = new Vector2(mTextBackgroundTexture.Width, mTextBackgroundTexture.Height);
-                double horizontalDifferential = textureSize.X;
-                double verticalDifferential = textureSize.Y;
 
                 // Scales the plate by the screen factors times a fixed 0.625 vertically and
                 // 0.66666 horizontally, then centres it around the text's vertical position.
-                verticalDifferential = textureSize.Y * (DisplayUtils.VerticalResolutionDifferential * 0.625);
-                horizontalDifferential = textureSize.X * (DisplayUtils.HorizontalResolutionDifferential * 0.66666);
+                double verticalDifferential = textureSize.Y * (DisplayUtils.VerticalResolutionDifferential * 0.625);
+                double horizontalDifferential = textureSize.X * (DisplayUtils.HorizontalResolutionDifferential * 0.66666);
 
                 Vector2 newBackgroundFramePosition = new Vector2((viewport.Width - (float)horizontalDifferential) / 2, textPosition.Y - (float)verticalDifferential / 2);
                 Rectangle newBackgroundFrame = new Rectangle((int)newBackgroundFramePosition.X, (int)newBackgroundFramePosition.Y, Convert.ToInt32(horizontalDifferential), Convert.ToInt32(verticalDifferential));

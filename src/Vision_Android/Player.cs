@@ -1744,10 +1744,10 @@ namespace Vision_Android
                 // Rounding after each multiply can stall growth. For example, a scroll speed of 10
                 // becomes round(10.9) = 11, then round(11.66) = 12, then round(12.36) = 12.
                 // Movement speed 13 goes 14, 15, 15 in the same way.
-                mLevel.ScrollSpeed = (float)System.Math.Round(mLevel.ScrollSpeed * 1.09f);
+                mLevel.ScrollSpeed = (float)Math.Round(mLevel.ScrollSpeed * 1.09f);
                 // The background speed grows by exactly 1 per boost, whatever the tier.
                 mLevel.BackgroundSpeed += 1;
-                mMovementSpeed = (float)System.Math.Round(mMovementSpeed * 1.09f);
+                mMovementSpeed = (float)Math.Round(mMovementSpeed * 1.09f);
                 mBoostMultiplier += 0.05f;
 
                 // Increase boost counter
@@ -1757,9 +1757,9 @@ namespace Vision_Android
             {
                 // Sets the speed boost multiplyers to lower values
                 mScrollMultiplier *= 1.06f;
-                mLevel.ScrollSpeed = (float)System.Math.Round(mLevel.ScrollSpeed * 1.06f);
+                mLevel.ScrollSpeed = (float)Math.Round(mLevel.ScrollSpeed * 1.06f);
                 mLevel.BackgroundSpeed += 1;
-                mMovementSpeed = (float)System.Math.Round(mMovementSpeed * 1.06f);
+                mMovementSpeed = (float)Math.Round(mMovementSpeed * 1.06f);
                 mBoostMultiplier += 0.04f;
 
                 // Increase boost counter
@@ -1770,9 +1770,9 @@ namespace Vision_Android
             {
                 // Sets the speed boost multiplyers to lower values than usual
                 mScrollMultiplier *= 1.03f;
-                mLevel.ScrollSpeed = (float)System.Math.Round(mLevel.ScrollSpeed * 1.03f);
+                mLevel.ScrollSpeed = (float)Math.Round(mLevel.ScrollSpeed * 1.03f);
                 mLevel.BackgroundSpeed += 1;
-                mMovementSpeed = (float)System.Math.Round(mMovementSpeed * 1.03f);
+                mMovementSpeed = (float)Math.Round(mMovementSpeed * 1.03f);
                 mBoostMultiplier += 0.03f;
 
                 // Increase boost counter

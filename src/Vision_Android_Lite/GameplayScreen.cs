@@ -60,8 +60,8 @@ namespace Vision_Android_Lite
         {
             // Initialize variables
             mLevelIndex = levelIndex;
-            TransitionOnTime = System.TimeSpan.FromSeconds(1.0);
-            TransitionOffTime = System.TimeSpan.FromSeconds(0.3);
+            TransitionOnTime = TimeSpan.FromSeconds(1.0);
+            TransitionOffTime = TimeSpan.FromSeconds(0.3);
 
             // Set Game to unpaused
             Game.IsPaused = false;
@@ -151,7 +151,7 @@ namespace Vision_Android_Lite
         private void LoadBackground()
         {
             // Assign all background textures
-            mBackgroundTexture = mContent.Load<Texture2D>(System.String.Format("Backgrounds/level_{0}", mLevelIndex));
+            mBackgroundTexture = mContent.Load<Texture2D>(String.Format("Backgrounds/level_{0}", mLevelIndex));
             mBackgroundShadowTexture = mContent.Load<Texture2D>("Backgrounds/level_shadow");
 
             // Assign all background rectangles that represent a direction on a viewport from screen
@@ -612,13 +612,6 @@ namespace Vision_Android_Lite
                 }
             }
             
-
-            // Get the player index
-            int playerIndex = (int)ControllingPlayer.Value;
-
-            // Store the current gamepad state values for the particular player index into their own variable
-            GamePadState gamepad = input.CurrentGamePadStates[playerIndex];
-            KeyboardState keyboard = input.CurrentKeyboardStates[playerIndex];
 
             PlayerIndex player;
             // Back on the gamepad and Escape on the keyboard both only set the pause flag here.

@@ -277,9 +277,7 @@ namespace Vision_Android_Lite
         /// <param name="input">The input from the active player.</param>
         public override void HandleInput(InputState input)
         {
-            // This value is overwritten by the out parameters in the Back check below; the cast
-            // assumes ControllingPlayer is set.
-            PlayerIndex playerIndex = (PlayerIndex)ControllingPlayer;
+            PlayerIndex playerIndex;
 
             // Handle touch.
             if (input.TouchState.Count == 1 && !mIsTouched)

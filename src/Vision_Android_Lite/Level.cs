@@ -531,8 +531,8 @@ namespace Vision_Android_Lite
                 mLevelFont = ContentManager.Load<SpriteFont>("Fonts/vision_24");
             }
 
-            mTextSpeed = 10.5f * (float)DisplayUtils.VerticalResolutionDifferential;
-            mTextScale = 0.75f * (float)DisplayUtils.VerticalResolutionDifferential;
+            mTextSpeed = 10.5f * DisplayUtils.VerticalResolutionDifferential;
+            mTextScale = 0.75f * DisplayUtils.VerticalResolutionDifferential;
             mTextOffset = Convert.ToInt32(17 * DisplayUtils.VerticalResolutionDifferential);
         }
 
@@ -549,11 +549,11 @@ namespace Vision_Android_Lite
         {
             if (mStartingScrollDirection == ScrollDirection.Left || mStartingScrollDirection == ScrollDirection.Right)
             {
-                mScrollSpeed = (float)(baseScrollSpeed * DisplayUtils.HorizontalResolutionDifferential);
+                mScrollSpeed = baseScrollSpeed * DisplayUtils.HorizontalResolutionDifferential;
             }
             else
             {
-                mScrollSpeed = (float)(baseScrollSpeed * DisplayUtils.HorizontalResolutionDifferential);
+                mScrollSpeed = baseScrollSpeed * DisplayUtils.HorizontalResolutionDifferential;
             }
 
             mBackgroundSpeed = Convert.ToInt32(DisplayUtils.HorizontalResolutionDifferential);

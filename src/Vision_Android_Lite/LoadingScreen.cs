@@ -3,7 +3,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
-using Vision_Android_Lite;
 using Vision_Android;
 
 namespace Vision_Android_Lite
@@ -114,11 +113,11 @@ namespace Vision_Android_Lite
                 // 1.0 while 1.2 stays 1.2.
                 if (DisplayUtils.VerticalResolutionDifferential >= 1.5)
                 {
-                    lResolutionScale = 0.5f * (float)DisplayUtils.VerticalResolutionDifferential;
+                    lResolutionScale = 0.5f * DisplayUtils.VerticalResolutionDifferential;
                 }
                 else
                 {
-                    lResolutionScale = 1f * (float)DisplayUtils.VerticalResolutionDifferential;
+                    lResolutionScale = 1f * DisplayUtils.VerticalResolutionDifferential;
                 }
 
                 // Setup viewport, dimensions and position for the text message.
@@ -134,13 +133,11 @@ namespace Vision_Android_Lite
 
                 // Setup background image dimensions and position.
                 Vector2 backgroundImageSize = new Vector2(mTextBackgroundTexture.Width, mTextBackgroundTexture.Height);
-                double w = backgroundImageSize.X;
-                double h = backgroundImageSize.Y;
 
                 // The panel is scaled by 0.625 vertically and 0.66666 horizontally from the
                 // resolution scales, e.g. a 1.6 vertical scale makes it height times 1.0.
-                h = backgroundImageSize.Y * (DisplayUtils.VerticalResolutionDifferential * 0.625);
-                w = backgroundImageSize.X * (DisplayUtils.HorizontalResolutionDifferential * 0.66666);
+                double h = backgroundImageSize.Y * (DisplayUtils.VerticalResolutionDifferential * 0.625);
+                double w = backgroundImageSize.X * (DisplayUtils.HorizontalResolutionDifferential * 0.66666);
 
                 // The panel's vertical middle is aligned with the text's top edge, which the half
                 // line spacing origin below offsets to match.

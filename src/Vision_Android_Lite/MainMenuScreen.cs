@@ -133,7 +133,7 @@ namespace Vision_Android_Lite
 
             // Centred horizontally and drawn above the bottom edge with a gap of 6 pixels times
             // the scale.
-            Rectangle copyRightTexDest = new Rectangle(Convert.ToInt32((viewport.Width - sizeX) / 2), Convert.ToInt32(viewport.Height - sizeY) - Convert.ToInt32(6 * cScale), sizeX, sizeY);
+            Rectangle copyRightTexDest = new Rectangle((viewport.Width - sizeX) / 2, viewport.Height - sizeY - Convert.ToInt32(6 * cScale), sizeX, sizeY);
 
             mSpriteBatch.Begin();
 

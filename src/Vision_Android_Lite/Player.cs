@@ -76,10 +76,10 @@ namespace Vision_Android_Lite
             // they cover the same share of the screen on any width. mMovementSpeed is the scroll
             // drift, mDefaultVelocity is the speed each flip or landing restarts from, and
             // mMaximumSpeed is the cap.
-            mAcceleration = (float) (1320f * DisplayUtils.HorizontalResolutionDifferential);
-            mMaximumSpeed = (float) (1060f * DisplayUtils.HorizontalResolutionDifferential);
-            mMovementSpeed = (float) (13f * DisplayUtils.HorizontalResolutionDifferential);
-            mDefaultVelocity = (float) (500f * DisplayUtils.HorizontalResolutionDifferential);
+            mAcceleration = 1320f * DisplayUtils.HorizontalResolutionDifferential;
+            mMaximumSpeed = 1060f * DisplayUtils.HorizontalResolutionDifferential;
+            mMovementSpeed = 13f * DisplayUtils.HorizontalResolutionDifferential;
+            mDefaultVelocity = 500f * DisplayUtils.HorizontalResolutionDifferential;
             // The unboosted drift speed is remembered so ResetSpeed can undo boosts.
             mDefaultMovementSpeed = mMovementSpeed;
         }
@@ -92,19 +92,19 @@ namespace Vision_Android_Lite
             if (Level.ScrollDirection == ScrollDirection.Left || Level.ScrollDirection == ScrollDirection.Right)
             {
 
-                mAcceleration = (float)(1320f * DisplayUtils.HorizontalResolutionDifferential);
-                mMaximumSpeed = (float)(1060f * DisplayUtils.HorizontalResolutionDifferential);
-                mMovementSpeed = (float)(13f * DisplayUtils.HorizontalResolutionDifferential);
-                 mVelocity.X = (float) (500f * DisplayUtils.HorizontalResolutionDifferential);
+                mAcceleration = 1320f * DisplayUtils.HorizontalResolutionDifferential;
+                mMaximumSpeed = 1060f * DisplayUtils.HorizontalResolutionDifferential;
+                mMovementSpeed = 13f * DisplayUtils.HorizontalResolutionDifferential;
+                 mVelocity.X = 500f * DisplayUtils.HorizontalResolutionDifferential;
 
             }
             else
             {
 
-                mAcceleration = (float)(1320f * DisplayUtils.HorizontalResolutionDifferential);
-                mMaximumSpeed = (float)(1060f * DisplayUtils.HorizontalResolutionDifferential);
-                mMovementSpeed = (float)(13f * DisplayUtils.HorizontalResolutionDifferential);
-                 mVelocity.Y = (float) (500f * DisplayUtils.HorizontalResolutionDifferential);
+                mAcceleration = 1320f * DisplayUtils.HorizontalResolutionDifferential;
+                mMaximumSpeed = 1060f * DisplayUtils.HorizontalResolutionDifferential;
+                mMovementSpeed = 13f * DisplayUtils.HorizontalResolutionDifferential;
+                 mVelocity.Y = 500f * DisplayUtils.HorizontalResolutionDifferential;
             }
         }
 
@@ -126,7 +126,7 @@ namespace Vision_Android_Lite
             mExitReached = false;
 
             mAnimatedPlayer.PlayAnimation(mMovementAnimation);
-            mAnimatedPlayer.ResumeAnimation();;
+            mAnimatedPlayer.ResumeAnimation();
             mAnimatedPlayer.IsInverted = false;
 
             // Both velocity components start at the default speed.
