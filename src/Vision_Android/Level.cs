@@ -671,7 +671,7 @@ namespace Vision_Android
 		/// No bounds check; callers that may step outside the map should use GetTileCollision
 		/// instead.
 		/// </summary>
-		public Tile getTile(int x, int y)
+		public Tile GetTile(int x, int y)
 		{
 			return tiles[x, y];
 		}
@@ -699,25 +699,25 @@ namespace Vision_Android
 				{
 					if (mTextPosition.Y <= DisplayUtils.DisplayHeight)
 					{
-						string attemps;
+						string attemptText;
 						if (Attempts > 9999)
 						{
-							attemps = "ATTEMPT: " + (Attempts - 9999);
+							attemptText = "ATTEMPT: " + (Attempts - 9999);
 						}
 						else if (Attempts > 999)
 						{
-							attemps = "ATTEMPT: " + (Attempts - 999);
+							attemptText = "ATTEMPT: " + (Attempts - 999);
 						}
 						else
 						{
-							attemps = "ATTEMPT: " + Attempts;
+							attemptText = "ATTEMPT: " + Attempts;
 						}
 						// The label is right-aligned by estimating its width as a fixed offset per
 						// character.
-						mTextPosition.X = mViewport.Width - mTextOffset * attemps.Length;
+						mTextPosition.X = mViewport.Width - mTextOffset * attemptText.Length;
 						Vector2 textCenter = new Vector2(0, mLevelFont.LineSpacing / 2);
 						spriteBatch.Begin();
-						spriteBatch.DrawString(mLevelFont, attemps, mTextPosition, Color.White, 0,
+						spriteBatch.DrawString(mLevelFont, attemptText, mTextPosition, Color.White, 0,
 							textCenter, mTextScale, SpriteEffects.None, 0);
 						spriteBatch.End();
 					}
@@ -726,23 +726,23 @@ namespace Vision_Android
 				{
 					if (mTextPosition.Y >= 0)
 					{
-						string attemps;
+						string attemptText;
 						if (Attempts > 9999)
 						{
-							attemps = "ATTEMPT: " + (Attempts - 9999);
+							attemptText = "ATTEMPT: " + (Attempts - 9999);
 						}
 						else if (Attempts > 999)
 						{
-							attemps = "ATTEMPT: " + (Attempts - 999);
+							attemptText = "ATTEMPT: " + (Attempts - 999);
 						}
 						else
 						{
-							attemps = "ATTEMPT: " + Attempts;
+							attemptText = "ATTEMPT: " + Attempts;
 						}
-						mTextPosition.X = mViewport.Width - (mTextOffset * attemps.Length);
+						mTextPosition.X = mViewport.Width - (mTextOffset * attemptText.Length);
 						Vector2 textCenter = new Vector2(0, mLevelFont.LineSpacing / 2);
 						spriteBatch.Begin();
-						spriteBatch.DrawString(mLevelFont, attemps, mTextPosition, Color.White, 0,
+						spriteBatch.DrawString(mLevelFont, attemptText, mTextPosition, Color.White, 0,
 							textCenter, mTextScale, SpriteEffects.None, 0);
 						spriteBatch.End();
 					}
@@ -769,9 +769,9 @@ namespace Vision_Android
 					if (texture != null)
 					{
 						Vector2 position = new Vector2(x, y) * Tile.Size;
-						Rectangle tiletap = new Rectangle((int)Math.Round(position.X), (int)Math.Round(position.Y),
+						Rectangle tileRectangle = new Rectangle((int)Math.Round(position.X), (int)Math.Round(position.Y),
 							Tile.Width, Tile.Height);
-						spriteBatch.Draw(texture, tiletap, Color.White);
+						spriteBatch.Draw(texture, tileRectangle, Color.White);
 					}
 					else
 					{
@@ -817,27 +817,27 @@ namespace Vision_Android
 		{
             if (IsCameraAllowedToMove)
             {
-                Vector2 MoveVelocity = Vector2.Zero;
+                Vector2 velocity = Vector2.Zero;
                 // The per-frame step is rounded to whole pixels: at 735 px/s and 1/60 s that is
                 // 12.25, which gives 12.
                 float elapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
                 if (mScrollDirection == ScrollDirection.Up)
                 {
-                    MoveVelocity.Y -= (float)Math.Round((mScrollSpeed * elapsed));
+                    velocity.Y -= (float)Math.Round((mScrollSpeed * elapsed));
                 }
                 else if (mScrollDirection == ScrollDirection.Right)
                 {
-                    MoveVelocity.X += (float)Math.Round((mScrollSpeed * elapsed));
+                    velocity.X += (float)Math.Round((mScrollSpeed * elapsed));
                 }
                 else if (mScrollDirection == ScrollDirection.Down)
                 {
-                    MoveVelocity.Y += (float)Math.Round((mScrollSpeed * elapsed));
+                    velocity.Y += (float)Math.Round((mScrollSpeed * elapsed));
                 }
                 else if (mScrollDirection == ScrollDirection.Left)
                 {
-                    MoveVelocity.X -= (float)Math.Round((mScrollSpeed * elapsed));
+                    velocity.X -= (float)Math.Round((mScrollSpeed * elapsed));
                 }
-                mCamera.Move(MoveVelocity);
+                mCamera.Move(velocity);
             }
 		}
 
@@ -850,9 +850,9 @@ namespace Vision_Android
 		private void CheckPlayerPosition()
 		{
 			// Check ahead to see if we are approaching a corner
-			float xPosition = (float)Math.Round((mPlayer.Position.X + mCamera.Position.X) / Tile.Width);
-			float yPosition = (float)Math.Round((mPlayer.Position.Y + mCamera.Position.Y) / Tile.Height);
-			Vector2 currentTile = new Vector2(xPosition, yPosition);
+			float playerXIndex = (float)Math.Round((mPlayer.Position.X + mCamera.Position.X) / Tile.Width);
+			float playerYIndex = (float)Math.Round((mPlayer.Position.Y + mCamera.Position.Y) / Tile.Height);
+			Vector2 currentTile = new Vector2(playerXIndex, playerYIndex);
 
 			if (mScrollDirection == ScrollDirection.Up)
 			{
@@ -1070,7 +1070,7 @@ namespace Vision_Android
 		/// Progress is elapsed time as a share of the stage length, capped at 100; 60.75 s of 81 s
 		/// gives 75. For stages without a set duration the divisor is zero.
 		/// </summary>
-		private int CalculatePecentageComplete()
+		private int CalculatePercentageComplete()
 		{
 			double percentage = Math.Round((mLevelTimer.TotalSeconds * 100) / mLevelDuration.TotalSeconds);
 			if (percentage >= 100)
@@ -1096,7 +1096,7 @@ namespace Vision_Android
 				AudioManager.PlaySong("level_completed");
 			}
 			PercentComplete = 100;
-			PercentCollected = CalculatePecentageCollected();
+			PercentCollected = CalculatePercentageCollected();
 			LevelFinished = true;
 		}
 
@@ -1123,7 +1123,7 @@ namespace Vision_Android
 		/// <summary>
 		/// A stage with no orbs counts as fully collected. 2 of 3 orbs gives 67.
 		/// </summary>
-		public int CalculatePecentageCollected()
+		public int CalculatePercentageCollected()
 		{
 			int collected = 0;
 			int totalOrbs = mOrbs.Count;
@@ -1156,15 +1156,15 @@ namespace Vision_Android
 		/// </summary>
 		public void CalculateLevelData()
 		{
-			int percent = CalculatePecentageComplete();
+			int percent = CalculatePercentageComplete();
 			if (percent > mLevelData.PercentComplete)
 			{
 				mLevelData.PercentComplete = percent;
 			}
-			int orbs = CalculatePecentageCollected();
-			if (orbs > mLevelData.PercentCollected)
+			int percentCollected = CalculatePercentageCollected();
+			if (percentCollected > mLevelData.PercentCollected)
 			{
-				mLevelData.PercentCollected = orbs;
+				mLevelData.PercentCollected = percentCollected;
 			}
 		}
 	}

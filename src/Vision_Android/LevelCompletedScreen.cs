@@ -16,7 +16,7 @@ namespace Vision_Android
         private ContentManager mContentManager;
         private SpriteBatch mSpriteBatch;
 
-        private Viewport mViewPort;
+        private Viewport mViewport;
 
         private int mLevelIndex;
         private int mLevelCollectedPercent;
@@ -82,7 +82,7 @@ namespace Vision_Android
 
             MenuItem.LoadContent(mContentManager);
 
-            mViewPort = this.ScreenManager.GraphicsDevice.Viewport;
+            mViewport = this.ScreenManager.GraphicsDevice.Viewport;
             mSpriteBatch = new SpriteBatch(this.ScreenManager.GraphicsDevice);
 
             // At factors of 1.5 or more the larger font is loaded, so text is scaled by half as
@@ -105,14 +105,14 @@ namespace Vision_Android
             // item longer.
             if (mLevelIndex >= 1 && mLevelIndex < 3)
             {
-                mRetryStringOnePosition = new Vector2((mViewPort.Width / 2) - (mRetryFont.MeasureString(mRetryStringOne).X * scale / 2), mViewPort.Height / 2.35f);
+                mRetryStringOnePosition = new Vector2((mViewport.Width / 2) - (mRetryFont.MeasureString(mRetryStringOne).X * scale / 2), mViewport.Height / 2.35f);
                 // The second line sits one scaled line height below the first.
-                mRetryStringTwoPosition = new Vector2((mViewPort.Width / 2) - (mRetryFont.MeasureString(mRetryStringTwo).X * scale / 2), (mViewPort.Height / 2.35f) + (mRetryFont.LineSpacing * scale));
+                mRetryStringTwoPosition = new Vector2((mViewport.Width / 2) - (mRetryFont.MeasureString(mRetryStringTwo).X * scale / 2), (mViewport.Height / 2.35f) + (mRetryFont.LineSpacing * scale));
             }
             else
             {
-                mRetryStringOnePosition = new Vector2((mViewPort.Width / 2) - (mRetryFont.MeasureString(mRetryStringOne).X * scale / 2), mViewPort.Height / 2.19f);
-                mRetryStringTwoPosition = new Vector2((mViewPort.Width / 2) - (mRetryFont.MeasureString(mRetryStringTwo).X * scale / 2), (mViewPort.Height / 2.19f) + (mRetryFont.LineSpacing * scale));
+                mRetryStringOnePosition = new Vector2((mViewport.Width / 2) - (mRetryFont.MeasureString(mRetryStringOne).X * scale / 2), mViewport.Height / 2.19f);
+                mRetryStringTwoPosition = new Vector2((mViewport.Width / 2) - (mRetryFont.MeasureString(mRetryStringTwo).X * scale / 2), (mViewport.Height / 2.19f) + (mRetryFont.LineSpacing * scale));
             }
         }
 
@@ -140,7 +140,7 @@ namespace Vision_Android
         {
             mSpriteBatch.Begin();
 
-            mSpriteBatch.DrawString(mCompletionFont, mCompletionString, new Vector2((mViewPort.Width / 2) - (mCompletionFont.MeasureString(mCompletionString).X * scale / 2), mViewPort.Height / 6.0f), new Color(TransitionAlpha, TransitionAlpha, TransitionAlpha), 0f, new Vector2(0, 0), scale, SpriteEffects.None, 1f);
+            mSpriteBatch.DrawString(mCompletionFont, mCompletionString, new Vector2((mViewport.Width / 2) - (mCompletionFont.MeasureString(mCompletionString).X * scale / 2), mViewport.Height / 6.0f), new Color(TransitionAlpha, TransitionAlpha, TransitionAlpha), 0f, new Vector2(0, 0), scale, SpriteEffects.None, 1f);
 
             if (mLevelCollectedPercent < 100)
             {

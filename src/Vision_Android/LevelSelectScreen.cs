@@ -13,10 +13,10 @@ namespace Vision_Android
     /// </summary>
     class LevelSelectScreen : MenuScreen
     {
-        private SelectionType mSlectionType;
+        private SelectionType mSelectionType;
         public SelectionType SelectionType
         {
-            get { return mSlectionType; }
+            get { return mSelectionType; }
         }
 
         /// <summary>
@@ -31,7 +31,7 @@ namespace Vision_Android
         public LevelSelectScreen(SelectionType selectionType)
             : base("SELECT\n LEVEL")
         {
-            mSlectionType = selectionType;
+            mSelectionType = selectionType;
 
             this.InitializeMenuItems();
         }
@@ -53,7 +53,7 @@ namespace Vision_Android
 
         void LevelOneSelected(object sender, PlayerIndexEventArgs e)
         {
-            if (mSlectionType == Vision_Android.SelectionType.Gameplay)
+            if (mSelectionType == Vision_Android.SelectionType.Gameplay)
             {
                 AudioManager.StopSong();
 
@@ -65,7 +65,7 @@ namespace Vision_Android
                 //
                 ScreenManager.RemoveScreen(this);
             }
-            else if (mSlectionType == Vision_Android.SelectionType.Statistics)
+            else if (mSelectionType == Vision_Android.SelectionType.Statistics)
             {
                 // The statistics screen is added on top, so back returns to this picker.
                 ScreenManager.AddScreen(new StatisticsScreen(1), e.PlayerIndex);
@@ -74,7 +74,7 @@ namespace Vision_Android
 
         void LevelTwoSelected(object sender, PlayerIndexEventArgs e)
         {
-            if (mSlectionType == Vision_Android.SelectionType.Gameplay)
+            if (mSelectionType == Vision_Android.SelectionType.Gameplay)
             {
                 AudioManager.StopSong();
 
@@ -86,7 +86,7 @@ namespace Vision_Android
                 //
                 ScreenManager.RemoveScreen(this);
             }
-            else if (mSlectionType == Vision_Android.SelectionType.Statistics)
+            else if (mSelectionType == Vision_Android.SelectionType.Statistics)
             {
                 ScreenManager.AddScreen(new StatisticsScreen(2), e.PlayerIndex);
             }
@@ -95,7 +95,7 @@ namespace Vision_Android
         void LevelThreeSelected(object sender, PlayerIndexEventArgs e)
         {
 
-            if (mSlectionType == Vision_Android.SelectionType.Gameplay)
+            if (mSelectionType == Vision_Android.SelectionType.Gameplay)
             {
                 Game.IsOnGameplayScreen = true;
 
@@ -107,7 +107,7 @@ namespace Vision_Android
                 //
                 ScreenManager.RemoveScreen(this);
             }
-            else if (mSlectionType == Vision_Android.SelectionType.Statistics)
+            else if (mSelectionType == Vision_Android.SelectionType.Statistics)
             {
                 ScreenManager.AddScreen(new StatisticsScreen(3), e.PlayerIndex);
             }

@@ -103,11 +103,11 @@ namespace Vision_Android
 
                 // Scales the plate by the screen factors times a fixed 0.625 vertically and
                 // 0.66666 horizontally, then centres it around the text's vertical position.
-                double verticalDifferential = textureSize.Y * (DisplayUtils.VerticalResolutionDifferential * 0.625);
-                double horizontalDifferential = textureSize.X * (DisplayUtils.HorizontalResolutionDifferential * 0.66666);
+                double height = textureSize.Y * (DisplayUtils.VerticalResolutionDifferential * 0.625);
+                double width = textureSize.X * (DisplayUtils.HorizontalResolutionDifferential * 0.66666);
 
-                Vector2 newBackgroundFramePosition = new Vector2((viewport.Width - (float)horizontalDifferential) / 2, textPosition.Y - (float)verticalDifferential / 2);
-                Rectangle newBackgroundFrame = new Rectangle((int)newBackgroundFramePosition.X, (int)newBackgroundFramePosition.Y, Convert.ToInt32(horizontalDifferential), Convert.ToInt32(verticalDifferential));
+                Vector2 newBackgroundFramePosition = new Vector2((viewport.Width - (float)width) / 2, textPosition.Y - (float)height / 2);
+                Rectangle newBackgroundFrame = new Rectangle((int)newBackgroundFramePosition.X, (int)newBackgroundFramePosition.Y, Convert.ToInt32(width), Convert.ToInt32(height));
 
                 Vector2 textOrigin = new Vector2(0, font.LineSpacing / 2);
 

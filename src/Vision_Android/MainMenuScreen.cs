@@ -79,28 +79,28 @@ namespace Vision_Android
             Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
 
             double h = viewport.Height * 0.634375;
-            double g = h / mLogoTexture.Height;
-            double w = mLogoTexture.Width * g;
+            double logoScale = h / mLogoTexture.Height;
+            double w = mLogoTexture.Width * logoScale;
 
             if (w > viewport.Width)
             {
                 w = viewport.Width;
-                g = w / mLogoTexture.Width;
-                h = mLogoTexture.Height * g;
+                logoScale = w / mLogoTexture.Width;
+                h = mLogoTexture.Height * logoScale;
             }
 
             Rectangle textureDestination = new Rectangle((viewport.Width - Convert.ToInt32(w)) / 2, 0, Convert.ToInt32(w), Convert.ToInt32(h));
 
-            float cScale = 1;
+            float copyrightScale = 1;
 
             if ((mCopyrightTexture.Width + 120) >= viewport.Width)
             {
-                cScale = viewport.Width / (mCopyrightTexture.Width + 120f);
+                copyrightScale = viewport.Width / (mCopyrightTexture.Width + 120f);
             }
 
-            int sizeX = Convert.ToInt32(mCopyrightTexture.Width * cScale);
-            int sizeY = Convert.ToInt32(mCopyrightTexture.Height * cScale);
-            Rectangle copyRightTexDest = new Rectangle((viewport.Width - sizeX) / 2, viewport.Height - sizeY - Convert.ToInt32(6 * cScale), sizeX, sizeY);
+            int sizeX = Convert.ToInt32(mCopyrightTexture.Width * copyrightScale);
+            int sizeY = Convert.ToInt32(mCopyrightTexture.Height * copyrightScale);
+            Rectangle copyRightTexDest = new Rectangle((viewport.Width - sizeX) / 2, viewport.Height - sizeY - Convert.ToInt32(6 * copyrightScale), sizeX, sizeY);
             Color color = new Color(TransitionAlpha, TransitionAlpha, TransitionAlpha);
 
             mSpriteBatch.Begin();

@@ -66,8 +66,8 @@ namespace Vision_Android
             {
                 // Convert.ToInt32 rounds to the nearest integer, while BoundingRectangle truncates
                 // with a cast. Fractional positions can put the two rectangles a pixel apart.
-                Rectangle r = new Rectangle(Convert.ToInt32(mOrbPosition.X), Convert.ToInt32(mOrbPosition.Y), Tile.Width, Tile.Height);
-                mAnimatedOrb.Draw(gameTime, spriteBatch, mOrbPosition, r);
+                Rectangle destination = new Rectangle(Convert.ToInt32(mOrbPosition.X), Convert.ToInt32(mOrbPosition.Y), Tile.Width, Tile.Height);
+                mAnimatedOrb.Draw(gameTime, spriteBatch, mOrbPosition, destination);
                 
             }
         }

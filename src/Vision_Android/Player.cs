@@ -58,7 +58,7 @@ namespace Vision_Android
         bool mIsAdjusting;
 
         // Variable to store the starting contact surface of the player
-        ContactSurface mStartingContactSruface;
+        ContactSurface mStartingContactSurface;
 
         // Boolean used to determine if the player should change sides when landing on seperate surface
         bool mChangeWhenLand;
@@ -146,9 +146,9 @@ namespace Vision_Android
             SetSpeedValues();
 
             // The starting surface is kept so callers can reset to it later.
-            mStartingContactSruface = startingContactSurface;
+            mStartingContactSurface = startingContactSurface;
 
-            Reset(startPosition, mStartingContactSruface);
+            Reset(startPosition, mStartingContactSurface);
         }
 
         // Sets the speed value for diferent situations
@@ -1613,19 +1613,19 @@ namespace Vision_Android
                                 if (collision != TileCollision.TopLeftRamp && collision != TileCollision.Platform)
                                 {
                                     // Checks the tile left to the player
-                                    TileCollision rightTile = mLevel.GetTileCollision(x - 1, y);
+                                    TileCollision leftTile = mLevel.GetTileCollision(x - 1, y);
 
                                     // If the tile to the left of the player is not a corner or a platfrom
-                                    if (rightTile != TileCollision.TopLeftRamp && rightTile != TileCollision.Platform)
+                                    if (leftTile != TileCollision.TopLeftRamp && leftTile != TileCollision.Platform)
                                     {
                                         // Checks the tile top left diagonally from the player
-                                        TileCollision topRightTile = mLevel.GetTileCollision(x - 1, y - 1);
+                                        TileCollision topLeftTile = mLevel.GetTileCollision(x - 1, y - 1);
 
                                         // If the the tile top left from the player 
-                                        if (topRightTile != TileCollision.TopLeftRamp && topRightTile != TileCollision.Platform)
+                                        if (topLeftTile != TileCollision.TopLeftRamp && topLeftTile != TileCollision.Platform)
                                         {
                                             // If the the top left from the player is top right ramp
-                                            if (topRightTile == TileCollision.TopRightRamp)
+                                            if (topLeftTile == TileCollision.TopRightRamp)
                                             {
                                                 // Flag is used to adjust the next platform position
                                                 mIsAdjusting = true;
@@ -1652,10 +1652,10 @@ namespace Vision_Android
                                 if (collision != TileCollision.BottomLeftRamp && collision != TileCollision.Platform)
                                 {
                                     // Checks the tile left to the player
-                                    TileCollision rightTile = mLevel.GetTileCollision(x - 1, y);
+                                    TileCollision leftTile = mLevel.GetTileCollision(x - 1, y);
 
                                     // If the tile to the left of the player is not a corner or a platfrom
-                                    if (rightTile != TileCollision.BottomLeftRamp && rightTile != TileCollision.Platform)
+                                    if (leftTile != TileCollision.BottomLeftRamp && leftTile != TileCollision.Platform)
                                     {
                                         // Checks the tile bottom left diagonally from the player
                                         TileCollision bottomLeftTile = mLevel.GetTileCollision(x - 1, y + 1);

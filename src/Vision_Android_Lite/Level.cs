@@ -467,8 +467,8 @@ namespace Vision_Android_Lite
         /// </summary>
         private Tile LoadOrb(int x, int y)
         {
-            Vector2 tile = new Vector2(x * Tile.Width, y * Tile.Height);
-            mOrbs.Add(new Orb(this, tile));
+            Vector2 orbPosition = new Vector2(x * Tile.Width, y * Tile.Height);
+            mOrbs.Add(new Orb(this, orbPosition));
 
             return new Tile(null, TileCollision.Passable);
         }
@@ -562,7 +562,7 @@ namespace Vision_Android_Lite
             mDefaultBackgroundSpeed = mBackgroundSpeed;
         }
 
-        public Tile getTile(int x, int y)
+        public Tile GetTile(int x, int y)
         {
             return tiles[x, y];
         }
@@ -590,26 +590,26 @@ namespace Vision_Android_Lite
                 {
                     if (mTextPosition.Y <= DisplayUtils.DisplayHeight)
                     {
-                        String levelTrack;
+                        String attemptText;
                         if (Attempts > 9999)
                         {
-                            levelTrack = "ATTEMPT: " + (Attempts - 9999);
+                            attemptText = "ATTEMPT: " + (Attempts - 9999);
                         }
                         else if (Attempts > 999)
                         {
-                            levelTrack = "ATTEMPT: " + (Attempts - 999);
+                            attemptText = "ATTEMPT: " + (Attempts - 999);
                         }
                         else
                         {
-                            levelTrack = "ATTEMPT: " + (Attempts);
+                            attemptText = "ATTEMPT: " + (Attempts);
                         }
 
-                        mTextPosition.X = mViewport.Width - (mTextOffset * levelTrack.Length);
+                        mTextPosition.X = mViewport.Width - (mTextOffset * attemptText.Length);
 
                         Vector2 origin = new Vector2(0, mLevelFont.LineSpacing / 2);
 
                         spriteBatch.Begin();
-                        spriteBatch.DrawString(mLevelFont, levelTrack, mTextPosition, Color.White, 0, origin, 
+                        spriteBatch.DrawString(mLevelFont, attemptText, mTextPosition, Color.White, 0, origin, 
                             mTextScale, SpriteEffects.None, 0);
                         spriteBatch.End();
                     }
@@ -618,26 +618,26 @@ namespace Vision_Android_Lite
                 {
                     if (mTextPosition.Y >= 0)
                     {
-                        String levelTrack;
+                        String attemptText;
                         if (Attempts > 9999)
                         {
-                            levelTrack = "ATTEMPT: " + (Attempts - 9999);
+                            attemptText = "ATTEMPT: " + (Attempts - 9999);
                         }
                         else if (Attempts > 999)
                         {
-                            levelTrack = "ATTEMPT: " + (Attempts - 999);
+                            attemptText = "ATTEMPT: " + (Attempts - 999);
                         }
                         else
                         {
-                            levelTrack = "ATTEMPT: " + (Attempts);
+                            attemptText = "ATTEMPT: " + (Attempts);
                         }
 
-                        mTextPosition.X = mViewport.Width - (mTextOffset * levelTrack.Length);
+                        mTextPosition.X = mViewport.Width - (mTextOffset * attemptText.Length);
 
                         Vector2 origin = new Vector2(0, mLevelFont.LineSpacing / 2);
 
                         spriteBatch.Begin();
-                        spriteBatch.DrawString(mLevelFont, levelTrack, mTextPosition, Color.White, 0, origin, 
+                        spriteBatch.DrawString(mLevelFont, attemptText, mTextPosition, Color.White, 0, origin, 
                             mTextScale, SpriteEffects.None, 0);
                         spriteBatch.End();
                     } 
@@ -740,7 +740,7 @@ namespace Vision_Android_Lite
             float playerXIndex = (float)Math.Round((mPlayer.Position.X + mCamera.Position.X) / Tile.Width);
             float playerYIndex = (float)Math.Round((mPlayer.Position.Y + mCamera.Position.Y) / Tile.Height);
 
-            Vector2 playerPos = new Vector2(playerXIndex, playerYIndex);
+            Vector2 currentTile = new Vector2(playerXIndex, playerYIndex);
 
             // Corner detection runs in two stages for each scroll direction. The first stage looks
             // at the tile at the far visible edge ahead of the player and, on a change-direction
@@ -753,22 +753,22 @@ namespace Vision_Android_Lite
                 {
                     // The tile index of the row at the top screen edge is found by subtracting the
                     // number of tile rows between the player and the top of the viewport.
-                    int offsetToBottomTile = (int)Math.Ceiling(mPlayer.Position.Y / Tile.Height);
+                    int offsetToTopTile = (int)Math.Ceiling(mPlayer.Position.Y / Tile.Height);
 
-                    TileCollision tc = GetTileCollision((int)playerPos.X, (int)playerPos.Y - offsetToBottomTile);
+                    TileCollision tile = GetTileCollision((int)currentTile.X, (int)currentTile.Y - offsetToTopTile);
 
-                    if (tc == TileCollision.ChangeDirectionLeft | tc == TileCollision.ChangeDirectionRight)
+                    if (tile == TileCollision.ChangeDirectionLeft | tile == TileCollision.ChangeDirectionRight)
                     {
                         mPlayer.IsApproachingCorner = true;
                     }
                 }
                 else if (mPlayer.IsApproachingCorner && IsCameraAllowedToMove)
                 {
-                    int offsetToBottomTile = (int)Math.Ceiling(mPlayer.Position.Y / Tile.Height) - 1;
+                    int offsetToTopTile = (int)Math.Ceiling(mPlayer.Position.Y / Tile.Height) - 1;
 
-                    TileCollision tc = GetTileCollision((int)playerPos.X, (int)playerPos.Y - offsetToBottomTile);
+                    TileCollision tile = GetTileCollision((int)currentTile.X, (int)currentTile.Y - offsetToTopTile);
 
-                    if (tc == TileCollision.ChangeDirectionLeft | tc == TileCollision.ChangeDirectionRight)
+                    if (tile == TileCollision.ChangeDirectionLeft | tile == TileCollision.ChangeDirectionRight)
                     {
                         IsCameraAllowedToMove = false;
                     }
@@ -783,9 +783,9 @@ namespace Vision_Android_Lite
                     // checked.
                     int offsetToRightTile = (int)mViewportTiles.X - (int)Math.Ceiling(mPlayer.Position.X / Tile.Width);
 
-                    TileCollision tc = GetTileCollision((int)playerPos.X + offsetToRightTile, (int)playerPos.Y);
+                    TileCollision tile = GetTileCollision((int)currentTile.X + offsetToRightTile, (int)currentTile.Y);
 
-                    if (tc == TileCollision.ChangeDirectionLeft | tc == TileCollision.ChangeDirectionRight)
+                    if (tile == TileCollision.ChangeDirectionLeft | tile == TileCollision.ChangeDirectionRight)
                     {
                         mPlayer.IsApproachingCorner = true;
                     }
@@ -796,9 +796,9 @@ namespace Vision_Android_Lite
                     // so the camera stops only once the corner is fully in view.
                     int offsetToRightTile = ((int)mViewportTiles.X - 1) - (int)Math.Ceiling(mPlayer.Position.X / Tile.Width);
 
-                    TileCollision tc = GetTileCollision((int)playerPos.X + offsetToRightTile, (int)playerPos.Y);
+                    TileCollision tile = GetTileCollision((int)currentTile.X + offsetToRightTile, (int)currentTile.Y);
 
-                    if (tc == TileCollision.ChangeDirectionLeft | tc == TileCollision.ChangeDirectionRight)
+                    if (tile == TileCollision.ChangeDirectionLeft | tile == TileCollision.ChangeDirectionRight)
                     {
                         IsCameraAllowedToMove = false;
                     }
@@ -808,22 +808,22 @@ namespace Vision_Android_Lite
             {
                 if (!mPlayer.IsApproachingCorner)
                 {
-                    int offsetToTopTile = (int)mViewportTiles.Y - (int)Math.Ceiling(mPlayer.Position.Y / Tile.Height);
+                    int offsetToBottomTile = (int)mViewportTiles.Y - (int)Math.Ceiling(mPlayer.Position.Y / Tile.Height);
 
-                    TileCollision tc = GetTileCollision((int)playerPos.X, (int)playerPos.Y + offsetToTopTile);
+                    TileCollision tile = GetTileCollision((int)currentTile.X, (int)currentTile.Y + offsetToBottomTile);
 
-                    if (tc == TileCollision.ChangeDirectionLeft | tc == TileCollision.ChangeDirectionRight)
+                    if (tile == TileCollision.ChangeDirectionLeft | tile == TileCollision.ChangeDirectionRight)
                     {
                         mPlayer.IsApproachingCorner = true;
                     }
                 }
                 else if (mPlayer.IsApproachingCorner && IsCameraAllowedToMove)
                 {
-                    int offsetToTopTile = ((int)mViewportTiles.Y - 1) - (int)Math.Ceiling(mPlayer.Position.Y / Tile.Height);
+                    int offsetToBottomTile = ((int)mViewportTiles.Y - 1) - (int)Math.Ceiling(mPlayer.Position.Y / Tile.Height);
 
-                    TileCollision tc = GetTileCollision((int)playerPos.X, (int)playerPos.Y + offsetToTopTile);
+                    TileCollision tile = GetTileCollision((int)currentTile.X, (int)currentTile.Y + offsetToBottomTile);
 
-                    if (tc == TileCollision.ChangeDirectionLeft | tc == TileCollision.ChangeDirectionRight)
+                    if (tile == TileCollision.ChangeDirectionLeft | tile == TileCollision.ChangeDirectionRight)
                     {
                         IsCameraAllowedToMove = false;
                     }
@@ -835,9 +835,9 @@ namespace Vision_Android_Lite
                 {
                     int offsetToLeftTile = (int)Math.Ceiling(mPlayer.Position.X / Tile.Width);
 
-                    TileCollision tc = GetTileCollision((int)playerPos.X - offsetToLeftTile, (int)playerPos.Y);
+                    TileCollision tile = GetTileCollision((int)currentTile.X - offsetToLeftTile, (int)currentTile.Y);
 
-                    if (tc == TileCollision.ChangeDirectionLeft | tc == TileCollision.ChangeDirectionRight)
+                    if (tile == TileCollision.ChangeDirectionLeft | tile == TileCollision.ChangeDirectionRight)
                     {
                         mPlayer.IsApproachingCorner = true;
                     }
@@ -846,9 +846,9 @@ namespace Vision_Android_Lite
                 {
                     int offsetToLeftTile = (int)Math.Ceiling(mPlayer.Position.X / Tile.Width) - 1;
 
-                    TileCollision tc = GetTileCollision((int)playerPos.X - offsetToLeftTile, (int)playerPos.Y);
+                    TileCollision tile = GetTileCollision((int)currentTile.X - offsetToLeftTile, (int)currentTile.Y);
 
-                    if (tc == TileCollision.ChangeDirectionLeft | tc == TileCollision.ChangeDirectionRight)
+                    if (tile == TileCollision.ChangeDirectionLeft | tile == TileCollision.ChangeDirectionRight)
                     {
                         IsCameraAllowedToMove = false;
                     }
@@ -893,13 +893,13 @@ namespace Vision_Android_Lite
                 {
                     // The player isn't the full size of the tile so it's only fair that
                     // the collectables aren't full sized either.
-                    Rectangle orbBounds = Player.GetPlayerBounds();
+                    Rectangle playerBounds = Player.GetPlayerBounds();
                     // Shrinks the box by a tenth of a tile on each axis. A 200 by 200 tile gives a
                     // 20-pixel reduction.
-                    orbBounds.Width = orbBounds.Width - (Tile.Width / 10);
-                    orbBounds.Height = orbBounds.Height - (Tile.Height / 10);
+                    playerBounds.Width = playerBounds.Width - (Tile.Width / 10);
+                    playerBounds.Height = playerBounds.Height - (Tile.Height / 10);
 
-                    if (orb.BoundingRectangle.Intersects(orbBounds))
+                    if (orb.BoundingRectangle.Intersects(playerBounds))
                     {
                         AudioManager.PlaySound("orb_collected");
                         orb.Collected = true;

@@ -26,10 +26,10 @@ namespace Vision_Android_Lite
         TimeSpan mScreenTimer;
 
         SpriteFont mInfoFont;
-        Vector2 InfoTextPositionOne;
-        Vector2 InfoTextPositionTwo;
-        Vector2 InfoTextPositionThree;
-        Vector2 InfoTextPositionFour;
+        Vector2 mInfoTextPositionOne;
+        Vector2 mInfoTextPositionTwo;
+        Vector2 mInfoTextPositionThree;
+        Vector2 mInfoTextPositionFour;
 
         string mInfoTextOne;
         string mInfoTextTwo;
@@ -95,10 +95,10 @@ namespace Vision_Android_Lite
             Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
             // Four lines centred horizontally, starting at about a fifth of the height and stacked
             // one LineSpacing apart; e.g. an 800 pixel height puts the first line at about y=154.
-            InfoTextPositionOne = new Vector2(viewport.Width / 2 - mInfoFont.MeasureString(mInfoTextOne).X / 2, viewport.Height / 5.2f);
-            InfoTextPositionTwo = new Vector2(viewport.Width / 2 - mInfoFont.MeasureString(mInfoTextTwo).X / 2, viewport.Height / 5.2f + mInfoFont.LineSpacing);
-            InfoTextPositionThree = new Vector2(viewport.Width / 2 - mInfoFont.MeasureString(mInfoTextThree).X / 2, viewport.Height / 5.2f + 2 * mInfoFont.LineSpacing);
-            InfoTextPositionFour = new Vector2(viewport.Width / 2 - mInfoFont.MeasureString(mInfoTextFour).X / 2, viewport.Height / 5.2f + 3 * mInfoFont.LineSpacing);
+            mInfoTextPositionOne = new Vector2(viewport.Width / 2 - mInfoFont.MeasureString(mInfoTextOne).X / 2, viewport.Height / 5.2f);
+            mInfoTextPositionTwo = new Vector2(viewport.Width / 2 - mInfoFont.MeasureString(mInfoTextTwo).X / 2, viewport.Height / 5.2f + mInfoFont.LineSpacing);
+            mInfoTextPositionThree = new Vector2(viewport.Width / 2 - mInfoFont.MeasureString(mInfoTextThree).X / 2, viewport.Height / 5.2f + 2 * mInfoFont.LineSpacing);
+            mInfoTextPositionFour = new Vector2(viewport.Width / 2 - mInfoFont.MeasureString(mInfoTextFour).X / 2, viewport.Height / 5.2f + 3 * mInfoFont.LineSpacing);
         }
 
         /// <summary>
@@ -134,10 +134,10 @@ namespace Vision_Android_Lite
             mSpriteBatch.Begin();
             // All four lines fade with the screen transition by scaling each colour channel by
             // TransitionAlpha.
-            mSpriteBatch.DrawString(mInfoFont, mInfoTextOne, InfoTextPositionOne, new Color(TransitionAlpha, TransitionAlpha, TransitionAlpha));
-            mSpriteBatch.DrawString(mInfoFont, mInfoTextTwo, InfoTextPositionTwo, new Color(TransitionAlpha, TransitionAlpha, TransitionAlpha));
-            mSpriteBatch.DrawString(mInfoFont, mInfoTextThree, InfoTextPositionThree, new Color(TransitionAlpha, TransitionAlpha, TransitionAlpha));
-            mSpriteBatch.DrawString(mInfoFont, mInfoTextFour, InfoTextPositionFour, new Color(TransitionAlpha, TransitionAlpha, TransitionAlpha));
+            mSpriteBatch.DrawString(mInfoFont, mInfoTextOne, mInfoTextPositionOne, new Color(TransitionAlpha, TransitionAlpha, TransitionAlpha));
+            mSpriteBatch.DrawString(mInfoFont, mInfoTextTwo, mInfoTextPositionTwo, new Color(TransitionAlpha, TransitionAlpha, TransitionAlpha));
+            mSpriteBatch.DrawString(mInfoFont, mInfoTextThree, mInfoTextPositionThree, new Color(TransitionAlpha, TransitionAlpha, TransitionAlpha));
+            mSpriteBatch.DrawString(mInfoFont, mInfoTextFour, mInfoTextPositionFour, new Color(TransitionAlpha, TransitionAlpha, TransitionAlpha));
             mSpriteBatch.End();
 
             base.Draw(gameTime);
@@ -213,7 +213,7 @@ namespace Vision_Android_Lite
         }
         #endregion
 
-        #region Overriden Methods
+        #region Overridden Methods
         /// <summary>
         /// When the user cancels the screen, return to the main menu.
         /// </summary>

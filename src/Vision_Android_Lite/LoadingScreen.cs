@@ -107,24 +107,24 @@ namespace Vision_Android_Lite
                 // Setup the font used for displaying the loading text.
                 SpriteFont gameFont = ScreenManager.Font;
 
-                float lResolutionScale;
+                float scale;
             
                 // At large scales the text is halved to stop it growing too big, e.g. 2.0 becomes
                 // 1.0 while 1.2 stays 1.2.
                 if (DisplayUtils.VerticalResolutionDifferential >= 1.5)
                 {
-                    lResolutionScale = 0.5f * DisplayUtils.VerticalResolutionDifferential;
+                    scale = 0.5f * DisplayUtils.VerticalResolutionDifferential;
                 }
                 else
                 {
-                    lResolutionScale = 1f * DisplayUtils.VerticalResolutionDifferential;
+                    scale = 1f * DisplayUtils.VerticalResolutionDifferential;
                 }
 
                 // Setup viewport, dimensions and position for the text message.
                 Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
                 Vector2 viewportSize = new Vector2(viewport.Width, viewport.Height);
-                Vector2 dimenTextSize = gameFont.MeasureString("LOADING") * lResolutionScale;
-                Vector2 centerTextPos = (viewportSize - dimenTextSize) / 2;
+                Vector2 textSize = gameFont.MeasureString("LOADING") * scale;
+                Vector2 centerTextPos = (viewportSize - textSize) / 2;
                 Color colorMelsaRel = new Color(102, 232, 255);
                 Color targetColor = colorMelsaRel * TransitionAlpha;
                 
@@ -136,23 +136,23 @@ namespace Vision_Android_Lite
 
                 // The panel is scaled by 0.625 vertically and 0.66666 horizontally from the
                 // resolution scales, e.g. a 1.6 vertical scale makes it height times 1.0.
-                double h = backgroundImageSize.Y * (DisplayUtils.VerticalResolutionDifferential * 0.625);
-                double w = backgroundImageSize.X * (DisplayUtils.HorizontalResolutionDifferential * 0.66666);
+                double height = backgroundImageSize.Y * (DisplayUtils.VerticalResolutionDifferential * 0.625);
+                double width = backgroundImageSize.X * (DisplayUtils.HorizontalResolutionDifferential * 0.66666);
 
                 // The panel's vertical middle is aligned with the text's top edge, which the half
                 // line spacing origin below offsets to match.
-                Vector2 centerBkgImagePos = new Vector2((viewport.Width - (float)w) / 2, centerTextPos.Y - ((float)h / 2));
-                Rectangle centerBkgImageRect = new Rectangle((int)centerBkgImagePos.X, (int)centerBkgImagePos.Y, Convert.ToInt32(w), Convert.ToInt32(h));
+                Vector2 centerBkgImagePos = new Vector2((viewport.Width - (float)width) / 2, centerTextPos.Y - ((float)height / 2));
+                Rectangle centerBkgImageRect = new Rectangle((int)centerBkgImagePos.X, (int)centerBkgImagePos.Y, Convert.ToInt32(width), Convert.ToInt32(height));
 
                 // An origin half a line high lifts the text by that amount, centring it on the
                 // panel's middle.
-                Vector2 baselineSrceenOffset = new Vector2(0, (gameFont.LineSpacing / 2));
+                Vector2 textOrigin = new Vector2(0, (gameFont.LineSpacing / 2));
                 // Create a fade effect by transitioning the text alpha.
                 mSpriteBatch.Begin();
                 
                 mSpriteBatch.Draw(mBackgroundTexture, viewportSizeRect, new Color(TransitionAlpha, TransitionAlpha, TransitionAlpha));
                 mSpriteBatch.Draw(mTextBackgroundTexture, centerBkgImageRect, new Color(TransitionAlpha, TransitionAlpha, TransitionAlpha));
-                mSpriteBatch.DrawString(gameFont, "LOADING", centerTextPos, targetColor, 0, baselineSrceenOffset, lResolutionScale, SpriteEffects.None, 0);
+                mSpriteBatch.DrawString(gameFont, "LOADING", centerTextPos, targetColor, 0, textOrigin, scale, SpriteEffects.None, 0);
                 
                 mSpriteBatch.End();
             }

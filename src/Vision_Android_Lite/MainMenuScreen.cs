@@ -101,14 +101,14 @@ namespace Vision_Android_Lite
             // too wide it is fitted to the width instead. Example: an 800 pixel height gives a
             // logo about 507 pixels tall.
             double h = viewport.Height * 0.634375;
-            double g = h / mLogoTexture.Height;
-            double w = mLogoTexture.Width * g;
+            double logoScale = h / mLogoTexture.Height;
+            double w = mLogoTexture.Width * logoScale;
 
             if (w > viewport.Width)
             {
                 w = viewport.Width;
-                g = w / mLogoTexture.Width;
-                h = mLogoTexture.Height * g;
+                logoScale = w / mLogoTexture.Width;
+                h = mLogoTexture.Height * logoScale;
             }
 
             Rectangle textureDestination;
@@ -118,22 +118,22 @@ namespace Vision_Android_Lite
             textureDestination = new Rectangle(centerX, 0, Convert.ToInt32(w), Convert.ToInt32(h));
 
             // At minimumm a 60 pixel border around the textures are wrote
-            float cScale;
+            float copyrightScale;
             if ((mCopyrightTexture.Width + 120) >= viewport.Width)
             {
-                cScale = (viewport.Width / (mCopyrightTexture.Width + 120f));
+                copyrightScale = (viewport.Width / (mCopyrightTexture.Width + 120f));
             }
             else
             {
-                cScale = 1;
+                copyrightScale = 1;
             }
 
-            int sizeX = Convert.ToInt32(mCopyrightTexture.Width * cScale);
-            int sizeY = Convert.ToInt32(mCopyrightTexture.Height * cScale);
+            int sizeX = Convert.ToInt32(mCopyrightTexture.Width * copyrightScale);
+            int sizeY = Convert.ToInt32(mCopyrightTexture.Height * copyrightScale);
 
             // Centred horizontally and drawn above the bottom edge with a gap of 6 pixels times
             // the scale.
-            Rectangle copyRightTexDest = new Rectangle((viewport.Width - sizeX) / 2, viewport.Height - sizeY - Convert.ToInt32(6 * cScale), sizeX, sizeY);
+            Rectangle copyRightTexDest = new Rectangle((viewport.Width - sizeX) / 2, viewport.Height - sizeY - Convert.ToInt32(6 * copyrightScale), sizeX, sizeY);
 
             mSpriteBatch.Begin();
 

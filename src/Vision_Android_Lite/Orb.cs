@@ -74,10 +74,10 @@ namespace Vision_Android_Lite
             if (!mHasBeenCollected)
             {
                 //Create a rectangle around the Orb
-                Rectangle sourceRectangle = new Rectangle(Convert.ToInt32(mOrbPosition.X), Convert.ToInt32(mOrbPosition.Y), Tile.Width, Tile.Height);
+                Rectangle destination = new Rectangle(Convert.ToInt32(mOrbPosition.X), Convert.ToInt32(mOrbPosition.Y), Tile.Width, Tile.Height);
 
                 //Draw the spritesheet
-                mAnimatedOrb.Draw(gameTime, spriteBatch, mOrbPosition, sourceRectangle);
+                mAnimatedOrb.Draw(gameTime, spriteBatch, mOrbPosition, destination);
             }
         }
     }

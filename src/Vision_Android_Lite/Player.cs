@@ -32,7 +32,7 @@ namespace Vision_Android_Lite
         public Boolean mIsOnPlatform;
         private Boolean mIsAdjusting;
 
-        private ContactSurface mStartingContactSruface;
+        private ContactSurface mStartingContactSurface;
         /// <summary>
         /// This is set when a tap arrives while airborne and is consumed in Update on landing.
         /// </summary>
@@ -62,11 +62,11 @@ namespace Vision_Android_Lite
             LoadContent();
             SetSpeedValues();
             // The starting side is stored, although Reset is called here with the value passed in.
-            mStartingContactSruface = startingContactSurface;
+            mStartingContactSurface = startingContactSurface;
             // The constructor order matters. LoadContent must create the animations before Reset
             // plays one, and SetSpeedValues must set mDefaultVelocity before Reset copies it into
             // the velocity.
-            Reset(startPosition, mStartingContactSruface);
+            Reset(startPosition, mStartingContactSurface);
         }
 
         // Sets all the speeds for the player
@@ -152,12 +152,12 @@ namespace Vision_Android_Lite
         // Draws the player
         public void Draw(GameTime gameTime, SpriteBatch spriteBatch)
         {
-            var posR = mPlayerPosition + mCameraPosition;
+            var playerPosition = mPlayerPosition + mCameraPosition;
             // The sprite is drawn a full tile wide and high, while the collision box from
             // GetPlayerBounds is 4 px smaller in each axis. The drawn figure therefore overhangs
             // the box it collides with by a few pixels.
-            var trueRectangle = new Rectangle(Convert.ToInt32(posR.X), Convert.ToInt32(posR.Y), Tile.Width, Tile.Height);
-            mAnimatedPlayer.Draw(gameTime, spriteBatch, posR, trueRectangle);
+            var spriteBox = new Rectangle(Convert.ToInt32(playerPosition.X), Convert.ToInt32(playerPosition.Y), Tile.Width, Tile.Height);
+            mAnimatedPlayer.Draw(gameTime, spriteBatch, playerPosition, spriteBox);
         }
 
         // Updates the player
@@ -340,21 +340,21 @@ namespace Vision_Android_Lite
         {
             // Get the player's bounding rectangle and find neighboring tiles
             var bounds = GetPlayerBounds();
-            var _topTile = bounds.Top / Tile.Height;
+            var topTileIndex = bounds.Top / Tile.Height;
             // Ceiling minus one gives the last row the box actually overlaps. For example, with a
             // tile height of 40 and a box bottom of 80, Ceiling(2.0) - 1 = 1, so a box ending
             // exactly on a row boundary does not pull in the row below. A bottom of 81 gives
             // Ceiling(2.025) - 1 = 2.
-            var _bottomTile = (int)Math.Ceiling(((float)bounds.Bottom / Tile.Height)) - 1;
-            var _leftTile = bounds.Left / Tile.Width;
+            var bottomTileIndex = (int)Math.Ceiling(((float)bounds.Bottom / Tile.Height)) - 1;
+            var leftTileIndex = bounds.Left / Tile.Width;
             // This uses the same rule as the bottom row, so a box whose right edge sits exactly on
             // a column boundary does not test the next column.
-            var _rightTile = (int)Math.Ceiling(((float)bounds.Right / Tile.Width)) - 1;
+            var rightTileIndex = (int)Math.Ceiling(((float)bounds.Right / Tile.Width)) - 1;
 
             // Check each tile position for collision.
-            for (var y = _topTile; y <= _bottomTile; ++y)
+            for (var y = topTileIndex; y <= bottomTileIndex; ++y)
             {
-                for (var x = _leftTile; x <= _rightTile; ++x)
+                for (var x = leftTileIndex; x <= rightTileIndex; ++x)
                 {
                     var collision = mLevel.GetTileCollision(x, y);
                     switch (collision)

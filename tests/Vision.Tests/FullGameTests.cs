@@ -71,7 +71,7 @@ namespace Vision.Tests
                 driver.StepUntil(() => !level.Player.IsAlive, 300);
 
                 Assert.False(level.Player.IsAlive);
-                Assert.True(level.CalculatePecentageCollected() > 0);
+                Assert.True(level.CalculatePercentageCollected() > 0);
                 Assert.Equal(1, level.Attempts);
 
                 driver.Seconds(0.6);
@@ -81,7 +81,7 @@ namespace Vision.Tests
                 Assert.True(level.Player.IsAlive);
                 Assert.Equal(2, level.Attempts);
                 Assert.True(level.Camera.Position.Y < cameraOn.Y);
-                Assert.Equal(0, level.CalculatePecentageCollected());
+                Assert.Equal(0, level.CalculatePercentageCollected());
             });
         }
 

@@ -83,7 +83,7 @@ namespace Vision.Tests
         {
             WithGame(load =>
             {
-                Assert.Equal(100, load("1S..2\n", 1).CalculatePecentageCollected());
+                Assert.Equal(100, load("1S..2\n", 1).CalculatePercentageCollected());
 
                 // Twenty rows, so the player stays inside the map, and the orbs off its wall.
                 Level level = load("1S......2\n" + String.Concat(Enumerable.Repeat("1.....+.2\n", 3)) + String.Concat(Enumerable.Repeat("1.......2\n", 16)), 1);
