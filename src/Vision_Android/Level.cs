@@ -593,16 +593,16 @@ namespace Vision_Android
 			switch (Index)
 			{
 				case 0:
-					cameraStart = new Vector2((x - 1) * Tile.Width, (y - 4) * Tile.Height);
+					cameraStart = new Vector2((x - mLevelBorder) * Tile.Width, (y - 4) * Tile.Height);
 					mStart = new Vector2(Tile.Width, 4 * Tile.Height);
 				break;
 				case 1:
 				case 2:
-					cameraStart = new Vector2((x - 1) * Tile.Width, (y - 1) * Tile.Height);
+					cameraStart = new Vector2((x - mLevelBorder) * Tile.Width, (y - mLevelBorder) * Tile.Height);
 					mStart = new Vector2(Tile.Width, Tile.Height);
 				break;
 				case 3:
-					cameraStart = new Vector2((x - 1) * Tile.Width, (y - 14) * Tile.Height);
+					cameraStart = new Vector2((x - mLevelBorder) * Tile.Width, (y - 14) * Tile.Height);
 					mStart = new Vector2(Tile.Width, (mViewportTiles.Y - 3) * Tile.Height);
 				break;
 				// Indexes without a case get a camera at the origin and leave mStart at its

@@ -496,7 +496,7 @@ namespace Vision_Android_Lite
                     break;
                 case 1:
                 case 2:
-                    cameraPosition = new Vector2((x - mLevelBorder) * Tile.Width, (y  - mLevelBorder) * Tile.Height);
+                    cameraPosition = new Vector2((x - mLevelBorder) * Tile.Width, (y - mLevelBorder) * Tile.Height);
                     mStart = new Vector2(Tile.Width, Tile.Height);
                     break;
                 case 3:
