@@ -11,7 +11,7 @@ using Xunit;
 namespace Vision.Tests
 {
     /// <summary>
-    /// Jobs F1-F8 of the full game, played through its own screens.
+    /// What the full game offers, played through its own screens.
     /// </summary>
     public class FullGameTests
     {

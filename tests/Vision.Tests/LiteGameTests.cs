@@ -16,7 +16,7 @@ using Game = Lite::Vision_Android_Lite.Game;
 namespace Vision.Tests
 {
     /// <summary>
-    /// Jobs L1-L7 of the Lite edition, played through its own screens.
+    /// What the Lite edition offers, played through its own screens.
     /// </summary>
     public class LiteGameTests
     {
